@@ -50,8 +50,7 @@ namespace UdiskWaveRead
         /// </summary>
         uint[] addresstable;
         /// <summary>
-        /// Next free slot in both tables; it is set to zero only in the constructor, not at the
-        /// start of each scan.
+        /// Next free slot in both tables; button2_Click sets it to zero at the start of each scan.
         /// </summary>
         uint timetableindex;
         /// <summary>
@@ -136,6 +135,7 @@ namespace UdiskWaveRead
             cnt = 0;
             errorcnt = 0;
             timelostcnt = 0;
+            timetableindex = 0;
             // Starts at 4 for the timestamp; the header loop then adds each channel's width.
             bytesperitem = 4;
 
@@ -839,16 +839,16 @@ namespace UdiskWaveRead
 
         private void button6_Click(object sender, EventArgs e)
         {
-            // Only sets each curve's show flag; no Refresh is called here.
             for (int i = 0; i < graphControl1.curves.Count; i++)
                 graphControl1.curves[i].show = true;
+            graphControl1.Refresh();
         }
 
         private void button5_Click(object sender, EventArgs e)
         {
-            // Clears each curve's show flag; like button6_Click, it does not call Refresh.
             for (int i = 0; i < graphControl1.curves.Count; i++)
                 graphControl1.curves[i].show = false;
+            graphControl1.Refresh();
         }
 
 
