@@ -139,7 +139,7 @@ namespace UdiskWaveRead
             // Starts at 4 for the timestamp; the header loop then adds each channel's width.
             bytesperitem = 4;
 
-            System.IO.FileStream file = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            using System.IO.FileStream file = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             file.Seek(0, SeekOrigin.Begin);
             addresscnt = 0;
 
@@ -233,12 +233,12 @@ namespace UdiskWaveRead
                         timetable[timetableindex] = t1;
                         addresstable[timetableindex] = (uint)file.Position - (uint)(2 * (bytesperitem + 2));
                         timetableindex++;
-                        if (timetableindex > maxtimetableitems)
+                        if (timetableindex >= maxtimetableitems)
                             break;
                         timetable[timetableindex] = tt;
                         addresstable[timetableindex] = (uint)file.Position - (uint)(bytesperitem + 2);
                         timetableindex++;
-                        if (timetableindex > maxtimetableitems)
+                        if (timetableindex >= maxtimetableitems)
                             break;
                     }
                     // Only records that pass the CRC advance t1 and cnt, and a good read resets
@@ -340,7 +340,7 @@ namespace UdiskWaveRead
             cnt = 0;
             bytesperitem = 4;
 
-            System.IO.FileStream file = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            using System.IO.FileStream file = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             addresscnt = 0;
             file.Seek(0, SeekOrigin.Begin);
             file.Read(tmpdata, 0, 4);
@@ -567,7 +567,7 @@ namespace UdiskWaveRead
             {
                 // Each point becomes the next timestamp minus its own, so 1000, 1010, 1030 become
                 // 10, 20, 1030; the last point keeps its raw timestamp.
-                for (uint i = 0; i < (cnt - 1); i++)
+                for (uint i = 0; i + 1 < cnt; i++)
                 {
                     graphControl1.curves[0].datas[i] = graphControl1.curves[0].datas[i + 1] - graphControl1.curves[0].datas[i];
                 }
@@ -587,7 +587,7 @@ namespace UdiskWaveRead
             // Encoding.UTF8 puts a byte-order mark at the start; the header block ends lines with
             // a bare '\n', while WriteLine rows end with Environment.NewLine.
             System.IO.StreamWriter sr = new StreamWriter(file, Encoding.UTF8);
-            string content = "Waveform Data Version,1.0\nYmax,30000" + '\n' + "Ymin,-3000" + '\n'
+            string content = "Waveform Data Version,1.0\nYmax,3000" + '\n' + "Ymin,-3000" + '\n'
                 + "Tsample(ms)," + this.samplejiange.ToString() + '\n'
                 + "TotalSampleOfOneScreen," + totalsamplepoint.ToString() + '\n' + "Startdataindex,0" + '\n';
             sr.Write(content);
@@ -695,7 +695,7 @@ namespace UdiskWaveRead
             xiabiao = 0;
             maxitems = 1048576;
 
-            System.IO.FileStream file = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            using System.IO.FileStream file = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             addresscnt = 0;
             file.Seek(0, SeekOrigin.Begin);
 
@@ -747,14 +747,15 @@ namespace UdiskWaveRead
                 }
 
                 // Ends on an all-0xFF record or after more than 200 consecutive CRC failures,
-                // writing whatever has collected since the last chunk.
+                // writing whatever has collected since the last chunk, if anything.
                 if (flag || mm > 200)
                 {
                     // The name is the path in lower case with each ".dat" removed, then the
                     // chunk's first and last timestamps: D:\Log\Run1.DAT holding 5000 to 95000
                     // becomes d:\log\run1_5000_95000.csv.
-                    new_csv_file(filename_txt.Text.ToLower().Replace(".dat", "") + "_" + alldata[0, 0].ToString() + "_" + alldata[0, xiabiao - 1].ToString() + ".csv"
-                        , xiabiao);
+                    if (xiabiao > 0)
+                        new_csv_file(filename_txt.Text.ToLower().Replace(".dat", "") + "_" + alldata[0, 0].ToString() + "_" + alldata[0, xiabiao - 1].ToString() + ".csv"
+                            , xiabiao);
                     System.Windows.Forms.MessageBox.Show("分割完成");
                     break;
                 }

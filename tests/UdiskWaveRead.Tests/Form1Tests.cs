@@ -193,7 +193,7 @@ namespace UdiskWaveRead.Tests
             {
                 Assert.Equal("分割完成", Click(form, "button4"));
                 Assert.Equal(new[] { "run1_5000_5010.csv" }, Directory.GetFiles(dir, "*.csv").Select(Path.GetFileName));
-                Assert.Equal(new[] { "Waveform Data Version,1.0", "Ymax,30000", "Ymin,-3000", "Tsample(ms),10", "TotalSampleOfOneScreen,2",
+                Assert.Equal(new[] { "Waveform Data Version,1.0", "Ymax,3000", "Ymin,-3000", "Tsample(ms),10", "TotalSampleOfOneScreen,2",
                     "Startdataindex,0", "采样时间,12", "-65536,-65536", "2,2", "True,True", "1,1", "2,2", "5000,3", "5010,-4" },
                     File.ReadAllLines(Path.Combine(dir, "run1_5000_5010.csv")));
             }
