@@ -111,7 +111,7 @@ namespace UdiskWaveRead.Tests
         }
 
         [Fact]
-        public void Job0_StartOpensTheWindow()
+        public void StartOpensTheWindow()
         {
             string[] seen = null;
             WhileModal("Form1", () => typeof(Form1).Assembly.EntryPoint.Invoke(null, null), window =>
@@ -123,7 +123,7 @@ namespace UdiskWaveRead.Tests
         }
 
         [Fact]
-        public void Job1_BrowseTakesThePathTypedInTheDialog()
+        public void BrowseTakesThePathTypedInTheDialog()
         {
             string path = WriteDat("wave.dat", "010,");
             using (var form = new Form1())
@@ -144,7 +144,7 @@ namespace UdiskWaveRead.Tests
         }
 
         [Fact]
-        public void Job2_LoadListsCountsAndOnlyTheCurrentFilesGaps()
+        public void LoadListsCountsAndOnlyTheCurrentFilesGaps()
         {
             string first = WriteDat("first.dat", "010,0001,1,0002,3,",
                 Record(1000, (short)1, (ushort)2), Record(1010, (short)1, (ushort)2), Record(1500, (short)1, (ushort)2));
@@ -172,7 +172,7 @@ namespace UdiskWaveRead.Tests
         }
 
         [Fact]
-        public void Job3_ShowDrawsTimestampsAndOneCurvePerChannel()
+        public void ShowDrawsTimestampsAndOneCurvePerChannel()
         {
             using (Form1 form = Drawn())
             {
@@ -187,7 +187,7 @@ namespace UdiskWaveRead.Tests
         }
 
         [Fact]
-        public void Job4_SplitWritesOneCsvNamedByItsFirstAndLastTimestamp()
+        public void SplitWritesOneCsvNamedByItsFirstAndLastTimestamp()
         {
             using (Form1 form = Open(WriteDat("Run1.DAT", "010,0012,1,", Record(5000, (short)3), Record(5010, (short)-4))))
             {
@@ -200,7 +200,7 @@ namespace UdiskWaveRead.Tests
         }
 
         [Fact]
-        public void Job5_HideAllRedrawsWithoutCurves()
+        public void HideAllRedrawsWithoutCurves()
         {
             using (Form1 form = Drawn())
             {
@@ -211,7 +211,7 @@ namespace UdiskWaveRead.Tests
         }
 
         [Fact]
-        public void Job6_ShowAllRedrawsEveryCurve()
+        public void ShowAllRedrawsEveryCurve()
         {
             using (Form1 form = Drawn())
             {
@@ -223,7 +223,7 @@ namespace UdiskWaveRead.Tests
         }
 
         [Fact]
-        public void Job7_ZoomInHalvesTheSamplesAcross()
+        public void ZoomInHalvesTheSamplesAcross()
         {
             using (Form1 form = Drawn())
             {
@@ -236,7 +236,7 @@ namespace UdiskWaveRead.Tests
         }
 
         [Fact]
-        public void Job8_ZoomOutDoublesTheSamplesAcross()
+        public void ZoomOutDoublesTheSamplesAcross()
         {
             using (Form1 form = Drawn())
             {
