@@ -323,8 +323,8 @@ namespace UdiskWaveRead
             bool flag = false;
             uint cnt;
             int ii;
-            long filereadkaishiposition;
             long fileendpos;
+            long filereadkaishiposition;
             GraphControl.Curve tm1;
 
 
@@ -416,17 +416,17 @@ namespace UdiskWaveRead
             // the header, reading starts at 256 and allpoints shrinks to the records that fit.
             long allpoints = alldatalength / (uint)samplejiange;
             // This end position bounds the read loop below.
-            filereadkaishiposition = file.Position;
+            fileendpos = file.Position;
             if ((file.Position - allpoints * (bytesperitem + 2)) <= 256)
             {
-                fileendpos = 256;
-                allpoints = (file.Position - fileendpos) / (bytesperitem + 2);
+                filereadkaishiposition = 256;
+                allpoints = (file.Position - filereadkaishiposition) / (bytesperitem + 2);
             }
             else
             {
-                fileendpos = file.Position - allpoints * (bytesperitem + 2);
+                filereadkaishiposition = file.Position - allpoints * (bytesperitem + 2);
             }
-            file.Seek(fileendpos, SeekOrigin.Begin);
+            file.Seek(filereadkaishiposition, SeekOrigin.Begin);
 
 
             //set graphcontrol params
@@ -486,7 +486,7 @@ namespace UdiskWaveRead
 
             // cnt counts only records that pass the CRC; each curve holds allpoints values, so the
             // loop also stops once cnt reaches that number.
-            while(file.Position<filereadkaishiposition)
+            while(file.Position<fileendpos)
             {
                 file.Read(tmpdata, 0, bytesperitem + 2);
 
