@@ -96,11 +96,11 @@ namespace UdiskWaveRead
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
         {
-            System.Windows.Forms.OpenFileDialog aa = new System.Windows.Forms.OpenFileDialog();
-            aa.Filter = "dat文件(*.dat)|*.dat";
-            aa.ShowDialog();
-            filename = aa.FileName;
-            filename_txt.Text = aa.FileName;
+            System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
+            dialog.Filter = "dat文件(*.dat)|*.dat";
+            dialog.ShowDialog();
+            filename = dialog.FileName;
+            filename_txt.Text = dialog.FileName;
         }
 
         /// <summary>
@@ -109,8 +109,7 @@ namespace UdiskWaveRead
         /// </summary>
         private void button2_Click(object sender, EventArgs e)
         {
-            ushort xx;
-            int mm;
+            ushort crc;
             int cnt;
             int errorcnt;
             int timelostcnt;
@@ -131,7 +130,6 @@ namespace UdiskWaveRead
             }
 
             
-            mm = 0;
             cnt = 0;
             errorcnt = 0;
             timelostcnt = 0;
@@ -212,8 +210,8 @@ namespace UdiskWaveRead
 
                 // The CRC covers the timestamp and channel bytes and sits right after them, low
                 // byte first.
-                xx = Funct_CRC16(tmpdata, bytesperitem);
-                if (((xx & 0xff) == tmpdata[bytesperitem]) && ((xx >> 8 & 0xff) == tmpdata[bytesperitem + 1]))
+                crc = Funct_CRC16(tmpdata, bytesperitem);
+                if (((crc & 0xff) == tmpdata[bytesperitem]) && ((crc >> 8 & 0xff) == tmpdata[bytesperitem + 1]))
                 {
                     // Builds the little-endian timestamp from bytes 0 to 3; for example, 10 27 00
                     // 00 gives 0x2710 = 10000.
@@ -313,7 +311,7 @@ namespace UdiskWaveRead
         /// </summary>
         private void button3_Click(object sender, EventArgs e)
         {
-            ushort xx;
+            ushort crc;
             int errorcnt;
             uint t1;
             uint t2;
@@ -490,8 +488,8 @@ namespace UdiskWaveRead
             {
                 file.Read(tmpdata, 0, bytesperitem + 2);
 
-                xx = Funct_CRC16(tmpdata, bytesperitem);
-                if (((xx & 0xff) == tmpdata[bytesperitem]) && ((xx >> 8 & 0xff) == tmpdata[bytesperitem + 1]))
+                crc = Funct_CRC16(tmpdata, bytesperitem);
+                if (((crc & 0xff) == tmpdata[bytesperitem]) && ((crc >> 8 & 0xff) == tmpdata[bytesperitem + 1]))
                 {
                     t4 = ((uint)tmpdata[3]) << 24;
                     t3 = ((uint)tmpdata[2] << 16) & 0x00ff0000;
@@ -671,8 +669,8 @@ namespace UdiskWaveRead
         /// </summary>
         private void button4_Click(object sender, EventArgs e)
         {
-            ushort xx;
-            int mm;
+            ushort crc;
+            int errorcnt;
             uint t1;
             uint t2;
             uint t3;
@@ -689,7 +687,7 @@ namespace UdiskWaveRead
                 System.Windows.Forms.MessageBox.Show("请打开USB波形文件");
                 return;
             }
-            mm = 0;
+            errorcnt = 0;
 
             bytesperitem = 4;
             xiabiao = 0;
@@ -748,7 +746,7 @@ namespace UdiskWaveRead
 
                 // Ends on an all-0xFF record or after more than 200 consecutive CRC failures,
                 // writing whatever has collected since the last chunk, if anything.
-                if (flag || mm > 200)
+                if (flag || errorcnt > 200)
                 {
                     // The name is the path in lower case with each ".dat" removed, then the
                     // chunk's first and last timestamps: D:\Log\Run1.DAT holding 5000 to 95000
@@ -760,8 +758,8 @@ namespace UdiskWaveRead
                     break;
                 }
 
-                xx = Funct_CRC16(tmpdata, bytesperitem);
-                if (((xx & 0xff) == tmpdata[bytesperitem]) && ((xx >> 8 & 0xff) == tmpdata[bytesperitem + 1]))
+                crc = Funct_CRC16(tmpdata, bytesperitem);
+                if (((crc & 0xff) == tmpdata[bytesperitem]) && ((crc >> 8 & 0xff) == tmpdata[bytesperitem + 1]))
                 {
                     t4 = ((uint)tmpdata[3]) << 24;
                     t3 = ((uint)tmpdata[2] << 16) & 0x00ff0000;
@@ -782,13 +780,13 @@ namespace UdiskWaveRead
                         }
                         else if (datatype[i] == 3)
                         {
-                            // xx is reused here; its CRC value is no longer needed after the
+                            // crc is reused here; its CRC value is no longer needed after the
                             // comparison above.
-                            xx = (ushort)tmpdata[index + 1];
-                            xx <<= 8;
-                            xx |= tmpdata[index];
+                            crc = (ushort)tmpdata[index + 1];
+                            crc <<= 8;
+                            crc |= tmpdata[index];
                             index += 2;
-                            alldata[1 + i, xiabiao] = xx;
+                            alldata[1 + i, xiabiao] = crc;
                         }
                         else if (datatype[i] == 2)
                         {
@@ -826,11 +824,11 @@ namespace UdiskWaveRead
                         xiabiao = 0;
                     }
                     // A good record resets the count of consecutive failures.
-                    mm = 0;
+                    errorcnt = 0;
                 }
                 else
                 {
-                    mm++;
+                    errorcnt++;
                     // The same one-byte slide as in button2_Click.
                     file.Seek(-(bytesperitem + 1), SeekOrigin.Current);
                 }
