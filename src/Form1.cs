@@ -218,7 +218,7 @@ namespace UdiskWaveRead
                     t4 = ((uint)tmpdata[3]) << 24;
                     t3 = ((uint)tmpdata[2] << 16) & 0x00ff0000;
                     t2 = ((uint)tmpdata[1] << 8) & 0x0000ff00;
-                    t0 = (uint)tmpdata[0];
+                    t0 = tmpdata[0];
                     tt = t4 | t3 | t2 | t0;
                     //新增时间检查，如果时间不连续，那么就进行保存
                     if ((tt - t1) > samplejiange)
@@ -432,8 +432,8 @@ namespace UdiskWaveRead
             // The vertical range is fixed at -3000 to 3000, and TotalSample gets the number of
             // points loaded.
             graphControl1.Ymin = -3000;
-            graphControl1.Tsample = (float)samplejiange;
-            graphControl1.TotalSample = (float)allpoints;
+            graphControl1.Tsample = samplejiange;
+            graphControl1.TotalSample = allpoints;
             graphControl1.curves.Clear();
 
             // Curve 0 holds the timestamps, or the intervals when checkBox1 is ticked; channel i
@@ -494,30 +494,30 @@ namespace UdiskWaveRead
                     t4 = ((uint)tmpdata[3]) << 24;
                     t3 = ((uint)tmpdata[2] << 16) & 0x00ff0000;
                     t2 = ((uint)tmpdata[1] << 8) & 0x0000ff00;
-                    t1 = (uint)tmpdata[0];
+                    t1 = tmpdata[0];
                     t1 = t4 | t3 | t2 | t1;
-                    graphControl1.curves[(int)0].datas[(int)cnt] = (float)t1;
+                    graphControl1.curves[0].datas[cnt] = t1;
                     int index = 4;
                     for (int i = 0; i < addresscnt; i++)
                     {
                         if (datatype[i] == 1)
                         {
                             // Type 1 is signed 16-bit: the bytes 18 FC give -1000.
-                            short tmp16 =(short)tmpdata[index + 1];
+                            short tmp16 = tmpdata[index + 1];
                             tmp16 <<= 8;
                             tmp16 |= tmpdata[index];
                             index += 2;
-                            graphControl1.curves[(int)(1 + i)].datas[(int)cnt] = tmp16;
+                            graphControl1.curves[1 + i].datas[cnt] = tmp16;
                         }
                         else if (datatype[i] == 3)
                         {
                             // Type 3 is unsigned 16-bit and reuses t4, since the timestamp is
                             // already stored: 18 FC gives 64536.
-                            t4 =(ushort)tmpdata[index + 1];
+                            t4 = tmpdata[index + 1];
                             t4 <<= 8;
                             t4 |= tmpdata[index];
                             index += 2;
-                            graphControl1.curves[(int)(1 + i)].datas[(int)cnt] = t4;
+                            graphControl1.curves[1 + i].datas[cnt] = t4;
                         }
                         else if (datatype[i] == 2)
                         {
@@ -530,7 +530,7 @@ namespace UdiskWaveRead
                             tmp32 <<= 8;
                             tmp32 |= tmpdata[index];
                             index += 4;
-                            graphControl1.curves[(int)(1+i)].datas[(int)cnt] = (int)tmp32;
+                            graphControl1.curves[1 + i].datas[cnt] = (int)tmp32;
                         }
                         else if (datatype[i] == 4)
                         {
@@ -544,7 +544,7 @@ namespace UdiskWaveRead
                             tmp32 <<= 8;
                             tmp32 |= tmpdata[index];
                             index += 4;
-                            graphControl1.curves[(int)(1 + i)].datas[(int)cnt] = (float)tmp32;
+                            graphControl1.curves[1 + i].datas[cnt] = tmp32;
                         }
                     }
                     cnt++;
@@ -764,7 +764,7 @@ namespace UdiskWaveRead
                     t4 = ((uint)tmpdata[3]) << 24;
                     t3 = ((uint)tmpdata[2] << 16) & 0x00ff0000;
                     t2 = ((uint)tmpdata[1] << 8) & 0x0000ff00;
-                    t1 = (uint)tmpdata[0];
+                    t1 = tmpdata[0];
                     t1 = t4 | t3 | t2 | t1;
                     alldata[0, xiabiao] = (int)t1;
                     int index = 4;
@@ -772,7 +772,7 @@ namespace UdiskWaveRead
                     {
                         if (datatype[i] == 1)
                         {
-                            short tmp16 = (short)tmpdata[index + 1];
+                            short tmp16 = tmpdata[index + 1];
                             tmp16 <<= 8;
                             tmp16 |= tmpdata[index];
                             index += 2;
@@ -782,7 +782,7 @@ namespace UdiskWaveRead
                         {
                             // crc is reused here; its CRC value is no longer needed after the
                             // comparison above.
-                            crc = (ushort)tmpdata[index + 1];
+                            crc = tmpdata[index + 1];
                             crc <<= 8;
                             crc |= tmpdata[index];
                             index += 2;
