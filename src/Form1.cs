@@ -445,7 +445,7 @@ namespace UdiskWaveRead
             instance.datas = new float[allpoints];
             instance.fangda = 1.0f;
             instance.linecolor = Color.Red;
-            instance.linewith = 2;
+            instance.linewidth = 2;
             graphControl1.curves.Add(instance);
 
             for (int i = 0; i < addresscnt; i++)
@@ -456,7 +456,7 @@ namespace UdiskWaveRead
                 tm1.show = true;
                 tm1.datas = new float[allpoints];
                 tm1.fangda = 1.0f;
-                tm1.linewith = 2;
+                tm1.linewidth = 2;
                 // Colours follow channel order, and with at most 16 channels every index has a
                 // case.
                 switch(i)

@@ -18,7 +18,7 @@ namespace GraphControl
         public float[] datas;
         public float fangda;
         public Color linecolor;
-        public int linewith;
+        public int linewidth;
     }
 
     public class GraphControl : UserControl
@@ -47,7 +47,7 @@ namespace GraphControl
                 if (!tm.show || tm.datas == null)
                     continue;
                 int n = (int)Math.Min(Math.Min(tm.datascounter, tm.datas.Length), TotalSample);
-                using (Pen pen = new Pen(tm.linecolor, tm.linewith))
+                using (Pen pen = new Pen(tm.linecolor, tm.linewidth))
                 {
                     if (n >= 2)
                     {
